@@ -1,0 +1,10 @@
+namespace LorveMex
+{
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+          InitializeComponent();
+        }
+    }
+}
