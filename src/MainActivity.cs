@@ -19,6 +19,13 @@ public class MainActivity : MauiAppCompatActivity
 
         Window?.SetSoftInputMode(SoftInput.AdjustResize | SoftInput.StateHidden);
     }
+    public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+    {
+        base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+
+        if (requestCode == 101)
+            GlobalChromeClient?.HandlePermissionResult(grantResults);
+    }
     protected override void OnActivityResult(int requestCode, Result result, Intent data)
     {
         base.OnActivityResult(requestCode, result, data);

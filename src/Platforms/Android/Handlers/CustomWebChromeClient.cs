@@ -99,6 +99,19 @@ namespace LorveMex.Platforms.Android.Handlers
             }
         }
 
+        public void HandlePermissionResult(global::Android.Content.PM.Permission[] grantResults)
+        {
+            if (currentRequest == null)
+                return;
+
+            if (grantResults.Length > 0 && grantResults.All(r => r == global::Android.Content.PM.Permission.Granted))
+                currentRequest.Grant(currentRequest.GetResources());
+            else
+                currentRequest.Deny();
+
+            currentRequest = null;
+        }
+
         public bool HandleActivityResult(int requestCode, global::Android.App.Result resultCode, global::Android.Content.Intent data)
         {
             if (requestCode != 100 || FilePathCallback == null)
