@@ -54,15 +54,17 @@ namespace Microsoft.Maui
     // Its MauiContext's services: the activity as Context, the app's services, and pages whose WebViews have their Android handler.
     public class MauiAppCompatActivity : Activity, IServiceProvider
     {
+        MauiContext? mauiContext;
+
         protected override void OnCreate(Bundle? savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             ApplicationModel.Platform.CurrentActivity = this;
             var window = MauiApplication.Current.Application.CreateWindow(null);
             var handler = new ActivityWindowHandler(this);
-            handler.SetMauiContext(new MauiContext(this));
+            handler.SetMauiContext(mauiContext = new MauiContext(this));
             window.Handler = handler;
-            ((Controls.IShellContentController)((Controls.Shell)window.Content).CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
+            ((Controls.IShellContentController)((Controls.Shell)window.Content!).CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
         }
 
         public object? GetService(Type serviceType)
@@ -73,7 +75,7 @@ namespace Microsoft.Maui
             foreach (var webView in page.GetVisualTreeDescendants().OfType<IWebView>())
             {
                 var handler = new AndroidWebViewHandler();
-                handler.SetMauiContext(new MauiContext(this));
+                handler.SetMauiContext(mauiContext!);
                 webView.Handler = handler;
             }
             return page;
