@@ -55,20 +55,16 @@ namespace Android.Content
     {
         static readonly Dictionary<string, SharedPreferences> preferences = new();
         public static readonly HashSet<string> HeldPermissions = new();
-        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
-        {
-            return preferences.TryGetValue(name, out var p) ? p : preferences[name] = new();
-        }
-        public PM.Permission CheckSelfPermission(string permission)
-        {
-            return HeldPermissions.Contains(permission) ? PM.Permission.Granted : PM.Permission.Denied;
-        }
+        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) =>
+            preferences.TryGetValue(name, out var p) ? p : preferences[name] = new();
+        public PM.Permission CheckSelfPermission(string permission) =>
+            HeldPermissions.Contains(permission) ? PM.Permission.Granted : PM.Permission.Denied;
 
         sealed class SharedPreferences : ISharedPreferences
         {
             readonly Dictionary<string, object?> values = new();
-            public string? GetString(string key, string? defValue) { return values.GetValueOrDefault(key, defValue) as string; }
-            public long GetLong(string key, long defValue) { return values.GetValueOrDefault(key) as long? ?? defValue; }
+            public string? GetString(string key, string? defValue) => values.GetValueOrDefault(key, defValue) as string;
+            public long GetLong(string key, long defValue) => values.GetValueOrDefault(key) as long? ?? defValue;
             public ISharedPreferencesEditor Edit() => new Editor(this);
 
             sealed class Editor(SharedPreferences preferences) : ISharedPreferencesEditor
