@@ -66,8 +66,10 @@ namespace LorveMex
                         var chromeClient = new LorveMex.Platforms.Android.Handlers.CustomWebChromeClient(nativeHandler.MauiContext);
                         androidWebView.SetWebChromeClient(chromeClient);
                         MainActivity.GlobalChromeClient = chromeClient;
-                        // فعال‌سازی دیباگ
+#if DEBUG
+                        // فعال‌سازی دیباگ، فقط در نسخهٔ Debug
                         Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
 
                     }
                 }
@@ -111,7 +113,7 @@ namespace LorveMex
             if (DeviceInfo.Platform == DevicePlatform.Android)
             {
                 var window = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.Window;
-                window?.SetFlags(global::Android.Views.WindowManagerFlags.Fullscreen, global::Android.Views.WindowManagerFlags.Fullscreen);
+                window?.DecorView.SystemUiVisibility = (global::Android.Views.StatusBarVisibility)global::Android.Views.SystemUiFlags.Fullscreen;
                 window?.SetSoftInputMode(global::Android.Views.SoftInput.AdjustResize | global::Android.Views.SoftInput.StateHidden);
             }
         }

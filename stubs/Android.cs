@@ -35,14 +35,15 @@ namespace Android.Content.PM
 namespace Android.Views
 {
     [Flags] public enum SoftInput { StateHidden = 2, AdjustResize = 16 }
-    [Flags] public enum WindowManagerFlags { Fullscreen = 1024 }
+    [Flags] public enum SystemUiFlags { Fullscreen = 4 }
+    public enum StatusBarVisibility { Visible = 0 }
+    public class View { public StatusBarVisibility SystemUiVisibility { get; set; } }
     public enum ImportantForAutofill { Auto = 0, Yes = 1, No = 2 }
     public class Window
     {
         public SoftInput SoftInputMode { get; private set; }
-        public WindowManagerFlags Flags { get; private set; }
+        public View DecorView { get; } = new();
         public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
     }
 }
 namespace Android.Content
