@@ -36,7 +36,7 @@ namespace Android.Views
 {
     [Flags] public enum SoftInput { StateHidden = 2, AdjustResize = 16 }
     [Flags] public enum SystemUiFlags { Fullscreen = 4 }
-    public enum StatusBarVisibility { Visible = 0 }
+    public enum StatusBarVisibility { }
     public class View { public StatusBarVisibility SystemUiVisibility { get; set; } }
     public enum ImportantForAutofill { Auto = 0, Yes = 1, No = 2 }
     public class Window
