@@ -33,12 +33,12 @@ namespace LorveMex.Platforms.Android.Handlers
                 return;
 
             var adminUrl = sourceUrl + "/Admin";  
-            var client = sourceUrl + "/client";
-            var camera = sourceUrl + "/camera";
+            var clientUrl = sourceUrl + "/client";
+            var cameraUrl = sourceUrl + "/camera";
 
             if (
            url.StartsWith(adminUrl, StringComparison.OrdinalIgnoreCase)
-           || url.StartsWith(client, StringComparison.OrdinalIgnoreCase) || url.StartsWith(camera, StringComparison.OrdinalIgnoreCase))
+           || url.StartsWith(clientUrl, StringComparison.OrdinalIgnoreCase) || url.StartsWith(cameraUrl, StringComparison.OrdinalIgnoreCase))
             {
                 var cookies = (cookieManager.GetCookie(url) ?? string.Empty).Split(';');
                 var authCookie = cookies.FirstOrDefault(c => c.Contains(".AspNetCore.Cookies"));
